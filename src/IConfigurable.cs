@@ -1,0 +1,7 @@
+namespace Telviro.Common.Base.Utils
+{
+  public interface IConfigurable
+  {
+    void Configure(CXMLConfigEx i_oConfig);
+  }
+}
