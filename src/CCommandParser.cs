@@ -225,6 +225,7 @@ namespace Telviro.Common.Base.Utils
 			{
 				// Parameter files are always read as windows-1250, whatever the system code page
 				// is.
+				Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 				Encoding oFileEncoding = Encoding.GetEncoding("windows-1250");
 
 				// false turns off byte-order-mark detection, so a mark at the start of the file is

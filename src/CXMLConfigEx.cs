@@ -1216,7 +1216,7 @@ namespace Telviro.Common.Base.Utils
 			{
 				string sValue;
 				EResult eResult = GetStringPrv(i_sXPath, out sValue);
-				if (eResult != EResult.eSuccess)
+				if ((eResult != EResult.eSuccess) && (eResult != EResult.eEmptyField))
 				{
 					return eResult;
 				}
