@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -70,7 +71,7 @@ namespace Telviro.Common.Base.CoreUtils
 				switch (oField.p_eType)
 				{
 					case EMessageFieldType.bitTime:
-						oValue = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
+						oValue = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
 						break;
 					case EMessageFieldType.bitProcId:
 						oValue = Environment.ProcessId;
