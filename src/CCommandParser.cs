@@ -421,9 +421,8 @@ namespace Telviro.Common.Base.Utils
 		/// </returns>
 		private bool IsEof()
 		{
-			// This tests equality, not >=. The index advances only through MoveNext, which stops
-			// at Count.
-			return m_nCurrent == m_alArgList.Count;
+			// A new Parse can leave the index past Count of a shorter list: that is the end too.
+			return m_nCurrent >= m_alArgList.Count;
 		}
 		#endregion
 

@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 
 namespace Telviro.Common.Base.Utils
 {
@@ -113,10 +114,16 @@ namespace Telviro.Common.Base.Utils
 			byte[]	oDecryptedData	= null;
 			try
 			{
-				// As on encryption, only OverflowException is turned into null.
+				// OverflowException, and a cipher error such as data that is not whole blocks, give
+				// null.
 				oDecryptedData	= this.DecryptData(i_oInputData);
 			}
 			catch (OverflowException)
+			{
+				// Chyba pri desifrovani.
+				return null;
+			}
+			catch (CryptographicException)
 			{
 				// Chyba pri desifrovani.
 				return null;

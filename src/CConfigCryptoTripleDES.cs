@@ -42,7 +42,7 @@ namespace Telviro.Common.Base.Utils {
 			CUfxAssert.IsNotNull(i_oInputData, "i_oInputData == null");
 
 			MemoryStream msEncrypt = new MemoryStream();
-			CryptoStream csEncrypt = CreateCryptoStream(msEncrypt, true);
+			CryptoStream csEncrypt = CreateCryptoStream(msEncrypt, true, out ICryptoTransform oTransform);
 			csEncrypt.Write(i_oInputData, 0, i_oInputData.Length);
 			//Padding
 			int nDataLength = i_oInputData.Length;
@@ -56,6 +56,8 @@ namespace Telviro.Common.Base.Utils {
 			msEncrypt.Seek(0, SeekOrigin.Begin);
 			byte[] narrEncryptedData = new byte[msEncrypt.Length];
 			msEncrypt.Read(narrEncryptedData, 0, (int)(msEncrypt.Length));
+			csEncrypt.Dispose();
+			oTransform.Dispose();
 
 			return narrEncryptedData;
 		}
@@ -67,18 +69,20 @@ namespace Telviro.Common.Base.Utils {
 			msDecrypt.Write(i_oInputData, 0, i_oInputData.Length);
 			msDecrypt.Flush();
 			msDecrypt.Seek(0, SeekOrigin.Begin);
-			CryptoStream csDecrypt = CreateCryptoStream(msDecrypt, false);
+			CryptoStream csDecrypt = CreateCryptoStream(msDecrypt, false, out ICryptoTransform oTransform);
 
 			byte[] narrBuffer = new byte[msDecrypt.Length];
 			csDecrypt.Read(narrBuffer, 0, (int)msDecrypt.Length);
+			csDecrypt.Dispose();
+			oTransform.Dispose();
 
 			return narrBuffer;
 		}
 		#endregion //Protected Methods
 
 		#region Private Methods
-		private CryptoStream CreateCryptoStream(Stream i_oStream, bool i_bEncrypt) {
-			TripleDES oAlg = new TripleDESCryptoServiceProvider();
+		private CryptoStream CreateCryptoStream(Stream i_oStream, bool i_bEncrypt, out ICryptoTransform o_oTransform) {
+			using TripleDES oAlg = new TripleDESCryptoServiceProvider();
 			oAlg.Padding = PaddingMode.None;
 
 			ICryptoTransform cryptoTransform;
@@ -93,6 +97,7 @@ namespace Telviro.Common.Base.Utils {
 			}
 
 			CryptoStream oRetVal = new CryptoStream(i_oStream, cryptoTransform, eMode);
+			o_oTransform = cryptoTransform;
 
 			return oRetVal;
 		}

@@ -30,10 +30,10 @@ namespace Telviro.Common.Base.Utils
       
       UnicodeEncoding l_oEncoding = new UnicodeEncoding();
       Byte[] l_abyContent = l_oEncoding.GetBytes(i_sText);
-      RSACryptoServiceProvider l_oProvider = new RSACryptoServiceProvider(1024);
+      using RSACryptoServiceProvider l_oProvider = new RSACryptoServiceProvider(1024);
       l_oProvider.FromXmlString(i_sPrivateKey);
 
-      SHA1Managed l_oHash = new SHA1Managed();
+      using SHA1Managed l_oHash = new SHA1Managed();
       Byte[] l_abyHashBuffer = l_oHash.ComputeHash(l_abyContent);
 
       Byte[] l_abySignature = l_oProvider.SignHash
@@ -61,10 +61,10 @@ namespace Telviro.Common.Base.Utils
       
       UnicodeEncoding l_oEncoding = new UnicodeEncoding();
       Byte[] l_abyContent = l_oEncoding.GetBytes(i_sText);
-      RSACryptoServiceProvider l_oProvider = new RSACryptoServiceProvider(1024);
+      using RSACryptoServiceProvider l_oProvider = new RSACryptoServiceProvider(1024);
       l_oProvider.FromXmlString(i_sPublicKey);
 
-      SHA1Managed l_oHash = new SHA1Managed();
+      using SHA1Managed l_oHash = new SHA1Managed();
       Byte[] l_abyHashBuffer = l_oHash.ComputeHash(l_abyContent);
 
       Int32 l_nDataLength = i_sSignature.Length / 2;

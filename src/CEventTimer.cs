@@ -52,8 +52,8 @@ namespace Telviro.Common.Base.Utils
       {
         StopTimer();
       } //if
-      m_oTimer.Change(i_nTime, i_nPeriod);
       m_bStarted = true;
+      m_oTimer.Change(i_nTime, i_nPeriod);
     } //StartTimer
     
     public void StopTimer()

@@ -298,7 +298,6 @@ namespace Telviro.Common.Base.Utils
 			/// </summary>
 			public void LogOther(string i_sThreadName, Exception i_oException)
 			{
-				// Unlike LogSignal and LogAppExc, a failure here is dropped without any record.
 				try
 				{
 					// .NET exceptions get a fourth field, the separator line, after the thread
@@ -310,9 +309,9 @@ namespace Telviro.Common.Base.Utils
 					};
 					Trace(oFields, i_oException.ToString());
 				}
-				catch (Exception)
+				catch (Exception oEx)
 				{
-					//empty method - no trace message
+					CExceptionSink.LogException(oEx);
 				}
 			}
 

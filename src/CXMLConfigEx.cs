@@ -1244,6 +1244,10 @@ namespace Telviro.Common.Base.Utils
 				
 				return EResult.eSuccess ;
 			}
+			catch (CXMLConfigException) 
+			{
+				throw;
+			}
 			catch (Exception oException) 
 			{
 				throw new CXMLConfigException(

@@ -16,6 +16,26 @@ namespace Telviro.Common.Base.Utils.Tests
 		}
 
 		[Fact]
+		public void EventTimer_ZeroDueTimeAlwaysSignals()
+		{
+			// Many threads on few cores, so that one is often stopped right after it starts its timer.
+			int nMissed = 0;
+			Thread[] oarrThreads = Enumerable.Range(0, 64).Select(_ => new Thread(() =>
+			{
+				for (int nI = 0; nI < 2000 && Volatile.Read(ref nMissed) == 0; nI++)
+				{
+					using CEventTimer oTimer = new CEventTimer(true);
+					oTimer.StartTimer(0);
+					if (!oTimer.p_oEvent.WaitOne(1000))
+						Interlocked.Increment(ref nMissed);
+				}
+			})).ToArray();
+			Array.ForEach(oarrThreads, oThread => oThread.Start());
+			Array.ForEach(oarrThreads, oThread => oThread.Join());
+			Assert.Equal(0, nMissed);
+		}
+
+		[Fact]
 		public void EventTimer_PeriodicManualResetStaysSetUntilStopped()
 		{
 			CEventTimer oTimer = new CEventTimer(false);
