@@ -43,12 +43,11 @@ namespace Telviro.Common.Base.Utils
 
 		public bool Decompress(string i_sInputFilePath, string i_sOutputPath, out string o_sFileName)
 		{
-			byte[] FileName = new byte[256];
-			int ret = ZIP_Decompress(i_sInputFilePath, i_sOutputPath, FileName);
-			string ss = Encoding.ASCII.GetString(FileName);
-			o_sFileName = ss.TrimEnd(new char[] { '\0' });
+			byte[] narrFileName = new byte[256];
+			int nRet = ZIP_Decompress(i_sInputFilePath, i_sOutputPath, narrFileName);
+			o_sFileName = Encoding.ASCII.GetString(narrFileName).TrimEnd(new char[] { '\0' });
 
-			if (ret == 0)
+			if (nRet == 0)
 				return true;
 			else
 				return false;
