@@ -42,16 +42,16 @@ namespace Telviro.Common.Base.Utils
 		//import of standard OS API functions needed to install/uninstall a service
 		//Win32 API functions these are in the advapi32.ddl
 		[DllImport("advapi32.dll", EntryPoint = "OpenSCManager")]
-		private static extern IntPtr OpenSCManager(string i_sMachineName, string i_sSsdb, int i_nParameter);
+		private static extern IntPtr OpenSCManager(string i_sMachineName, string i_sDatabaseName, int i_nDesiredAccess);
 
-		[DllImport("Advapi32.dll", EntryPoint = "CreateService")]
+		[DllImport("advapi32.dll", EntryPoint = "CreateService")]
 		private static extern IntPtr CreateService(IntPtr i_pnScHandle, string i_sSvcName, string i_sDisplayName, int i_nDesiredAccess, int i_nServiceType, int i_nStartType, int i_nErrorControl, string i_sPathName, string i_sLoadOrderGroup, int i_nTagId, string i_sDependencies, string i_sServiceStartName, string i_sPassword);
 
 		[DllImport("advapi32.dll", EntryPoint = "CloseServiceHandle")]
 		private static extern void CloseServiceHandle(IntPtr i_pnScHandle);
 
 		[DllImport("advapi32.dll", EntryPoint = "OpenService", SetLastError = true)]
-		private static extern IntPtr OpenService(IntPtr i_pnScHandle, string i_sSvcName, int i_nNumServiceArgs);
+		private static extern IntPtr OpenService(IntPtr i_pnScHandle, string i_sSvcName, int i_nDesiredAccess);
 
 		[DllImport("advapi32.dll", EntryPoint = "DeleteService")]
 		private static extern int DeleteService(IntPtr i_pnSvHandle);
