@@ -49,7 +49,7 @@ namespace Telviro.Common.Base.Utils
 		#region constructors/destructor
 		public CXMLConfigEx() 
 		{
-			m_oDevTrace = new CDevelopTrace("Config", true, (long) 0, 100);		
+			m_oDevTrace = new CDevelopTrace("Config", true, 0, 100);		
 			m_oDevTrace.p_bLogOn = false;
 			
 		}
@@ -629,11 +629,11 @@ namespace Telviro.Common.Base.Utils
 				XmlNodeList oNodeList = oNode.ChildNodes ;				
 				ArrayList aResult = new ArrayList(oNodeList.Count) ;
 				
-				bool bLowerI_sSearchedValue	= !CStringExt.IsNullOrEmpty(i_sNodeName);
+				bool bFilterByName	= !CStringExt.IsNullOrEmpty(i_sNodeName);
 												
 				for (int ix=0; ix < oNodeList.Count; ix++) 
 				{					
-					if (! bLowerI_sSearchedValue
+					if (! bFilterByName
 						|| oNodeList[ix].Name == i_sNodeName ) 
 					{
 						aResult.Add(new CXMLConfigEx(oNodeList[ix], m_oDevTrace));
@@ -1114,8 +1114,7 @@ namespace Telviro.Common.Base.Utils
 				}
 			
 				oIterator.MoveNext() ;
-				XPathNavigator oN = oIterator.Current ;
-				o_sString = oN.Value ;						
+				o_sString = oIterator.Current.Value ;						
 
 				if (m_bEnableDecryption)
 				{		
@@ -1301,7 +1300,7 @@ namespace Telviro.Common.Base.Utils
 		{	
 			CUfxAssert.IsNotNull(i_oEnumTypeInfo);
 					
-			o_oValue = (ValueType) (-1);
+			o_oValue = -1;
 			
 			try 
 			{
