@@ -46,16 +46,16 @@ namespace Telviro.Common.Base.Utils {
 			csEncrypt.Write(i_oInputData, 0, i_oInputData.Length);
 			//Padding
 			int nDataLength = i_oInputData.Length;
-			int nRest = nDataLength % (8); // DesBlockSize == 8
+			int nRest = nDataLength % 8; // DesBlockSize == 8
 			if(nRest != 0) {
-				byte[] narrPadding = new byte[(8) - nRest];
-				csEncrypt.Write(narrPadding, 0, (8 - nRest));
+				byte[] narrPadding = new byte[8 - nRest];
+				csEncrypt.Write(narrPadding, 0, 8 - nRest);
 			}
 			csEncrypt.FlushFinalBlock();
 
 			msEncrypt.Seek(0, SeekOrigin.Begin);
 			byte[] narrEncryptedData = new byte[msEncrypt.Length];
-			msEncrypt.Read(narrEncryptedData, 0, (int)(msEncrypt.Length));
+			msEncrypt.Read(narrEncryptedData, 0, (int)msEncrypt.Length);
 			csEncrypt.Dispose();
 			oTransform.Dispose();
 
