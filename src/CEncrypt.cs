@@ -45,8 +45,7 @@ namespace Telviro.Common.Base.Utils
       StringBuilder l_oTemp = new StringBuilder(512);
       foreach(Byte l_byTemp in l_abySignature)
       {
-        String l_sTemp = String.Format("{0}", l_byTemp.ToString("X2"));
-        l_oTemp.Append(l_sTemp);
+        l_oTemp.Append(l_byTemp.ToString("X2"));
       }
 
       String l_sSignature = l_oTemp.ToString();
@@ -68,19 +67,19 @@ namespace Telviro.Common.Base.Utils
       Byte[] l_abyHashBuffer = l_oHash.ComputeHash(l_abyContent);
 
       Int32 l_nDataLength = i_sSignature.Length / 2;
-      Byte[] l_abySignaure = new Byte[l_nDataLength];
+      Byte[] l_abySignature = new Byte[l_nDataLength];
       for(Int32 l_nIndex = 0; l_nIndex < l_nDataLength; ++l_nIndex)
       {
         String l_sTemp = i_sSignature.Substring(l_nIndex * 2, 2);
         Byte l_byTemp = Byte.Parse(l_sTemp, System.Globalization.NumberStyles.HexNumber);
-        l_abySignaure[l_nIndex] = l_byTemp;
+        l_abySignature[l_nIndex] = l_byTemp;
       }
 
       Boolean l_bValid = l_oProvider.VerifyHash
         (
           l_abyHashBuffer,
           CryptoConfig.MapNameToOID("SHA1"),
-          l_abySignaure
+          l_abySignature
         );
 
       return l_bValid;
@@ -102,9 +101,7 @@ namespace Telviro.Common.Base.Utils
         UInt16 l_usCurrChar = i_sPlainText[l_nIndex];
         UInt16 l_usEncChar = (UInt16)(l_usCurrChar ^ l_usCode);
 
-        String l_sTemp = String.Format("{0}", l_usEncChar.ToString("X4"));
-
-        l_oEncodedText.Append(l_sTemp);
+        l_oEncodedText.Append(l_usEncChar.ToString("X4"));
         l_usCode = l_usEncChar;
       }
       return l_oEncodedText.ToString();
