@@ -21,7 +21,7 @@ namespace Telviro.Common.Base.Utils
 		 * Limit value marking an infinite loop.
 		 * When m_nLimit equals m_nInfinite, function Next always returns true.
 		 * */
-		private readonly int m_nInfinite = 0;
+		private readonly int m_nInfinite = def_nInfiniteRepeatsDefault;
 		/**
 		 * Maximální počet iterací.
 		 * Maximal count of iterations.
