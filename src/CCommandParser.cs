@@ -378,21 +378,21 @@ namespace Telviro.Common.Base.Utils
 
 				// All leading and trailing '"' are already removed, so the length checks apply to
 				// the unquoted text: "\"-a\"" becomes "-a".
-				int nn = sArg.Length;
-				if (nn == 0)
+				int nArgLength = sArg.Length;
+				if (nArgLength == 0)
 				{
 					//skip, empty argument - it can be issued by splitting a command line
 					continue;
 				}
 
 				// A lone "-" or "/" has no name.
-				if (nn == 1)
+				if (nArgLength == 1)
 				{
 					//a switch cannot be so short: need at least two characters
 					io_nIncorrectArg = nI;
 					return false;
 				}
-				//nn is >= 2
+				//nArgLength is >= 2
 
 				//The switch sign can be '-' or '/'
 				if (sArg[0] != '-' && sArg[0] != '/')
