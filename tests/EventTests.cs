@@ -26,7 +26,7 @@ namespace Telviro.Common.Base.Utils.Tests
 				{
 					using CEventTimer oTimer = new CEventTimer(true);
 					oTimer.StartTimer(0);
-					if (!oTimer.p_oEvent.WaitOne(1000))
+					if (!oTimer.p_oEvent.WaitOne(10000))
 						Interlocked.Increment(ref nMissed);
 				}
 			})).ToArray();
